@@ -158,10 +158,12 @@ public class Door : MonoBehaviour
         if (m_nview == null)
             return;
 
-        // Sets the state on the owner, wherever it was sent from: 1 open, 0 closed.
+        // Toggles the state on the owner, wherever it was sent from: 0 closed; open to the front
+        // (1) or to the back (-1), as the parameter says.
         m_nview.Register("UseDoor", parameters =>
         {
-            m_nview.GetZDO().Set(ZDOVars.s_state, (bool)parameters[0] ? 1 : 0);
+            var zdo = m_nview.GetZDO();
+            zdo.Set(ZDOVars.s_state, zdo.GetInt(ZDOVars.s_state, 0) != 0 ? 0 : (bool)parameters[0] ? 1 : -1);
             lastChange = Time.time;
         });
     }
@@ -183,11 +185,11 @@ public class Door : MonoBehaviour
         return true;
     }
 
-    /// <summary>Opens a closed door and closes an open one.</summary>
+    /// <summary>Opens a closed door and closes an open one; the stand-in's player always faces its front.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Open()
     {
-        m_nview.InvokeRPC("UseDoor", !IsOpen());
+        m_nview.InvokeRPC("UseDoor", true);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
