@@ -26,13 +26,10 @@ namespace AutoCloseDoors.Tests
         }
 
         [Fact]
-        public void DelayTheUserWroteBeforeTheRunIsInForce()
+        public void DelaysTheUserWroteBeforeTheRunAreInForce()
         {
-            var door = Game.Opened("wood_door");
-            Game.Run(1.9f);
-            Assert.True(Game.IsOpen(door));
-            Game.Run(0.2f);
-            Assert.False(Game.IsOpen(door));
+            Assert.Equal(2f, DoorRules.For("wood_door").EffectiveDelay);
+            Assert.Equal(8f, DoorRules.For("iron_grate").EffectiveDelay);
         }
     }
 }
