@@ -11,7 +11,7 @@ namespace BepInEx.Configuration
     public sealed class ConfigFile
     {
         // The file as it was read, by section and key, so a save keeps what is not bound yet.
-        private readonly Dictionary<string, Dictionary<string, string>> read = new Dictionary<string, Dictionary<string, string>>();
+        private readonly Dictionary<string, SortedDictionary<string, string>> read = new Dictionary<string, SortedDictionary<string, string>>();
         private readonly List<ConfigEntryBase> entries = new List<ConfigEntryBase>();
 
         public ConfigFile(string configPath)
@@ -63,7 +63,7 @@ namespace BepInEx.Configuration
 
         public void Save()
         {
-            var sections = new SortedDictionary<string, Dictionary<string, string>>(StringComparer.Ordinal);
+            var sections = new SortedDictionary<string, SortedDictionary<string, string>>(StringComparer.Ordinal);
             foreach (var section in read)
                 foreach (var pair in section.Value)
                     Keys(sections, section.Key)[pair.Key] = $"{pair.Key} = {pair.Value}";
@@ -80,18 +80,18 @@ namespace BepInEx.Configuration
             foreach (var section in sections)
             {
                 file.Append($"[{section.Key}]\n\n");
-                foreach (var key in new SortedSet<string>(section.Value.Keys, StringComparer.Ordinal))
-                    file.Append(section.Value[key]).Append("\n\n");
+                foreach (var lines in section.Value.Values)
+                    file.Append(lines).Append("\n\n");
             }
 
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(ConfigFilePath)));
             File.WriteAllText(ConfigFilePath, file.ToString());
         }
 
-        private static Dictionary<string, string> Keys(IDictionary<string, Dictionary<string, string>> sections, string section)
+        private static SortedDictionary<string, string> Keys(IDictionary<string, SortedDictionary<string, string>> sections, string section)
         {
             if (!sections.TryGetValue(section, out var keys))
-                sections[section] = keys = new Dictionary<string, string>(StringComparer.Ordinal);
+                sections[section] = keys = new SortedDictionary<string, string>(StringComparer.Ordinal);
             return keys;
         }
     }
