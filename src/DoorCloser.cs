@@ -86,6 +86,13 @@ namespace AutoCloseDoors
 
                     waited += RetryInterval;
                     yield return new WaitForSeconds(RetryInterval);
+
+                    // The door may have been unloaded while it swung, so it is checked again.
+                    if (door == null || door.m_nview == null || !door.m_nview.IsValid())
+                    {
+                        Plugin.Log.LogDebug($"{prefabName}: door unloaded while it swung, nothing to do");
+                        yield break;
+                    }
                 }
 
                 var wasOwner = door.m_nview.IsOwner();
